@@ -44,6 +44,16 @@ namespace EcoLibrary
     }
 
     /// <summary>
+    /// クライアントが見つからない
+    /// </summary>
+    public class ClientNotFoundException : Exception
+    {
+        public ClientNotFoundException()
+            : base("ECO のインストールフォルダが見つかりません。")
+        { }
+    }
+
+    /// <summary>
     /// 起動できなかった
     /// </summary>
     public class LaunchingException : Exception

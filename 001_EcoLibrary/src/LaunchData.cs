@@ -19,6 +19,7 @@ namespace EcoLibrary
         static string m_singleSignOnUrl;
         static string m_patchDataDlPath;
         static string m_patchDataDlPort;
+        public static String LoginUrl = "https://member.zenvitia.jp/front/guest/login.aspx";
         public static String ConfirmShopPointUrl = "https://member.zenvitia.jp/front/member/attraction/leftpoint.aspx";
         public static String ChargeShopPointUrl = "https://member.zenvitia.jp/front/member/payment/select.aspx";
         public static String AttractionCenterUrl = "https://member.zenvitia.jp/front/member/center.aspx";
@@ -90,9 +91,8 @@ namespace EcoLibrary
                         var kv = GetPair(line);
 
                         // Stops reading at the first line that is not a key,"value" pair, so keys
-                        // after it are ignored, though the path and port normalization below still
-                        // runs.
-                        if (kv == null) return;
+                        // after it are ignored; the path and port normalization below still runs.
+                        if (kv == null) break;
                         if (kv.Value.Key == "LAUNCH_SINGLESIGNON_ENABLE")
                         {
                             // Any value other than exactly "0" enables SSO, including an empty
