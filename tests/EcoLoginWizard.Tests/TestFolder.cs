@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
 using EcoLibrary;
 using Xunit;
@@ -36,6 +38,24 @@ namespace EcoLoginWizard.Tests
 				bytes[i] = (byte)~bytes[i];
 			}
 			File.WriteAllBytes(System.IO.Path.Combine(Path, "launch.dat"), bytes);
+		}
+
+		/// <summary>Lays out the stand-in install folder here with stubs/eco/make-install.sh.</summary>
+		public void MakeInstall(int sitePort, bool singleSignOn)
+		{
+			var info = new ProcessStartInfo("bash", string.Format("stubs/eco/make-install.sh \"{0}\" {1} {2}", Path, sitePort, singleSignOn ? 1 : 0));
+			info.WorkingDirectory = RepositoryRoot();
+			info.UseShellExecute = false;
+			using (var process = Process.Start(info)) {
+				process.WaitForExit();
+				Assert.Equal(0, process.ExitCode);
+			}
+		}
+
+		/// <summary>The checkout this file was built from (the tests run from a copy of their assembly).</summary>
+		public static string RepositoryRoot([CallerFilePath] string source = "")
+		{
+			return System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(source), "..", ".."));
 		}
 
 		/// <summary>Makes this folder the install folder, as the program stores it (with a trailing backslash).</summary>
