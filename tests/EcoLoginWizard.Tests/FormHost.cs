@@ -3,6 +3,7 @@ using System.Configuration;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using EcoLibrary;
 
 namespace EcoLoginWizard.Tests
 {
@@ -39,6 +40,10 @@ namespace EcoLoginWizard.Tests
 			form.Close();
 			Application.DoEvents();
 			form.Dispose();
+			// LoginForm hooks Client's static events for the program's lifetime; a closed test form
+			// must not answer the launches of later tests.
+			foreach (string name in new[] { "LauncherInitializing", "LauncherStarted", "LauncherTerminated", "ClientStarted", "ClientTerminated" })
+				typeof(Client).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		public static T Get<T>(object target, string field)

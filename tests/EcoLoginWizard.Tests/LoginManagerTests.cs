@@ -63,6 +63,25 @@ namespace EcoLoginWizard.Tests
 		}
 
 		[Fact]
+		public void CancelStopsTheWaitingRequest()
+		{
+			bool requesting = false;
+			using (var timer = new System.Windows.Forms.Timer()) {
+				// Ticks while LoginManager pumps messages waiting for the login page, as the 中止 button would.
+				timer.Interval = 1;
+				timer.Tick += (sender, e) => {
+					timer.Stop();
+					requesting = LoginManager.Instance.IsRequesting;
+					LoginManager.Instance.Cancel();
+				};
+				timer.Start();
+				Assert.Throws<LoginAbortedException>(() => LoginManager.Instance.EnumAttractionIDs("alice", "alice-pass", true));
+			}
+			Assert.True(requesting);
+			Assert.False(LoginManager.Instance.IsRequesting);
+		}
+
+		[Fact]
 		public void LaunchHandsTheClientTheOneTimePassword()
 		{
 			using (var folder = new TestFolder()) {
