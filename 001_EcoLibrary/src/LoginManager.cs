@@ -48,11 +48,17 @@ namespace EcoLibrary
 
 		/// <summary>
 		/// ログインしてアトラクションID の一覧とショップポイントを取得します。
+		/// ロック中の GungHoID はログインの失敗 (LoginFailureException) として扱います。
 		/// </summary>
 		public AttractionIdData[] EnumAttractionIDs(string gunghoId, string password, bool forceRefreshShopPoints)
 		{
 			return this.Request(() => {
-				AttractionIdData[] ids = this.Login(gunghoId, password);
+				AttractionIdData[] ids;
+				try {
+					ids = this.Login(gunghoId, password);
+				} catch (IDLockException) {
+					throw new LoginFailureException();
+				}
 				ShopPointCache.Instance.SetShopPoints(ids, forceRefreshShopPoints);
 				this.ThrowIfCancelled();
 				return ids;

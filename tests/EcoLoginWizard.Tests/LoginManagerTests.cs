@@ -59,7 +59,8 @@ namespace EcoLoginWizard.Tests
 		{
 			Assert.Throws<LoginFailureException>(() => LoginManager.Instance.EnumAttractionIDs("alice", "wrong", true));
 			Assert.Throws<LoginFailureException>(() => LoginManager.Instance.EnumAttractionIDs("nobody", "alice-pass", true));
-			Assert.Throws<IDLockException>(() => LoginManager.Instance.EnumAttractionIDs("carol", "carol-pass", true));
+			// For the search a locked ID is a refused login; LoginForm catches only LoginFailureException there.
+			Assert.Throws<LoginFailureException>(() => LoginManager.Instance.EnumAttractionIDs("carol", "carol-pass", true));
 		}
 
 		[Fact]
@@ -103,7 +104,7 @@ namespace EcoLoginWizard.Tests
 		}
 
 		[Fact]
-		public void LaunchOfAnotherAccountsIdThrows()
+		public void RefusedLaunchesThrowAndStartNothing()
 		{
 			using (var folder = new TestFolder()) {
 				folder.MakeInstall(m_port, false);
@@ -112,6 +113,8 @@ namespace EcoLoginWizard.Tests
 
 				Assert.Throws<AttrancionIDNotFoundException>(() =>
 					LoginManager.Instance.Launch("alice", "alice-pass", "bob01", LaunchingMode.LauncherExecute));
+				Assert.Throws<IDLockException>(() =>
+					LoginManager.Instance.Launch("carol", "carol-pass", "carol01", LaunchingMode.LauncherExecute));
 				Assert.False(File.Exists(Path.Combine(folder.Path, "stub.log")));
 			}
 		}
