@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using EcoLibrary;
 
 namespace EcoLoginWizard
@@ -47,9 +48,10 @@ namespace EcoLoginWizard
             Name = data.Name;
             ShopPoints = data.ShopPoint;
             // 有効期限がないとき（読めなかったとき、期限の行がないとき）は空にします。
+            // 一覧の欄に収まるよう、カルチャによらず yy/MM/dd で表します。
             var expiration = data.NearestShopPointExpiration;
             NearestShopPointExpiration = (expiration == DateTime.MinValue || expiration == DateTime.MaxValue)
-                ? "" : expiration.ToShortDateString();
+                ? "" : expiration.ToString("yy/MM/dd", CultureInfo.InvariantCulture);
         }
 
         public string ID { get; private set; }

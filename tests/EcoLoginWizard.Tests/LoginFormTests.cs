@@ -133,13 +133,15 @@ namespace EcoLoginWizard.Tests
 				// The site lists the IDs in its own order, with one new ID and fresh points.
 				account.EcoAccounts.Clear();
 				foreach (var id in new[] { "a", "b", "c", "d" })
-					account.EcoAccounts.Add(new EcoAccount(new AttractionIdData { ID = id, Name = id, ShopPoint = "5" }));
+					account.EcoAccounts.Add(new EcoAccount(new AttractionIdData { ID = id, Name = id, ShopPoint = "5",
+						NearestShopPointExpiration = (id == "a") ? new DateTime(2027, 1, 31) : DateTime.MinValue }));
 				FormHost.Call(form, "InitializeLstAttrList", account);
 
 				var shown = Util.Convert<EcoAccount>(list.Items);
 				Assert.Equal(new[] { "c", "a", "b", "d" }, Array.ConvertAll(shown, a => a.ID));
 				Assert.All(shown, a => Assert.Equal("5", a.ShopPoints));
 				Assert.Equal("", shown[0].NearestShopPointExpiration);
+				Assert.Equal("27/01/31", shown[1].NearestShopPointExpiration);
 				Assert.Equal(1, list.SelectedIndex);
 				FormHost.Close(form);
 			}
