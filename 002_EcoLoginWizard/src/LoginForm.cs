@@ -177,6 +177,10 @@ namespace EcoLoginWizard
                 {
                     // ignore...
                 }
+                catch (Win32Exception)
+                {
+                    // ReadMe.txt がない、または開けないときも無視します。
+                }
             };
         }
 
@@ -258,7 +262,7 @@ namespace EcoLoginWizard
 
                         var item = new GungHoAccount(array[0]);
                         cmbGungHoID.Items.Add(item);
-                        item.Password = array[1];
+                        item.Password = Util.Unprotect(array[1]);
                         acc = item;
                     }
                 }
@@ -285,7 +289,7 @@ namespace EcoLoginWizard
 
                 foreach (GungHoAccount g in cmbGungHoID.Items)
                 {
-                    sw.WriteLine(g.ID + "=" + g.Password);
+                    sw.WriteLine(g.ID + "=" + Util.Protect(g.Password));
 
                     foreach (EcoAccount e in g.EcoAccounts)
                     {
@@ -545,10 +549,12 @@ namespace EcoLoginWizard
                 bool isSucceeded = false;
                 try
                 {
-                    Process proc = ShellExecute(cmdLine);
-                    proc.EnableRaisingEvents = true;
-                    proc.WaitForExit();
-                    isSucceeded = (proc.ExitCode == 0);
+                    using (Process proc = ShellExecute(cmdLine))
+                    {
+                        proc.EnableRaisingEvents = true;
+                        proc.WaitForExit();
+                        isSucceeded = (proc.ExitCode == 0);
+                    }
                 }
                 catch
                 {
@@ -583,10 +589,12 @@ namespace EcoLoginWizard
             {
                 try
                 {
-                    Process proc = ShellExecute(cmdLine);
-                    proc.EnableRaisingEvents = true;
-                    proc.WaitForExit();
-                    int result = proc.ExitCode;
+                    using (Process proc = ShellExecute(cmdLine))
+                    {
+                        proc.EnableRaisingEvents = true;
+                        proc.WaitForExit();
+                        int result = proc.ExitCode;
+                    }
                 }
                 catch
                 {
@@ -632,10 +640,12 @@ namespace EcoLoginWizard
             {
                 try
                 {
-                    var proc = ShellExecute(cmdLine);
-                    proc.EnableRaisingEvents = true;
-                    proc.WaitForExit();
-                    var result = proc.ExitCode;
+                    using (var proc = ShellExecute(cmdLine))
+                    {
+                        proc.EnableRaisingEvents = true;
+                        proc.WaitForExit();
+                        var result = proc.ExitCode;
+                    }
                 }
                 catch
                 {
@@ -895,7 +905,8 @@ namespace EcoLoginWizard
                         }
 
                         var rcGroup = new Rectangle(e.Bounds.Left + 2, e.Bounds.Top + 2, e.Bounds.Width - 5, e.Bounds.Height - 5);
-                        e.Graphics.DrawRectangle(new Pen(brush), rcGroup);
+                        using (var pen = new Pen(brush))
+                            e.Graphics.DrawRectangle(pen, rcGroup);
                     }
                 }
             }
@@ -1122,8 +1133,10 @@ namespace EcoLoginWizard
             {
                 MessageBox.Show(this, "アトラクションID: " + attrId + " にログインできませんでした。", "ECOログイン エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
-
-            _isBusy = false;
+            finally
+            {
+                _isBusy = false;
+            }
         }
 
         private void menuRefreshPoints_Click(object sender, EventArgs e)
@@ -1135,9 +1148,25 @@ namespace EcoLoginWizard
                 return;
 
             _isBusy = true;
-            UpdateAttractionIdInfo((GungHoAccount)cmbGungHoID.SelectedItem, true);
-
-            _isBusy = false;
+            try
+            {
+                UpdateAttractionIdInfo((GungHoAccount)cmbGungHoID.SelectedItem, true);
+            }
+            catch (LoginAbortedException)
+            {
+            }
+            catch (LoginFailureException)
+            {
+                MessageBox.Show(this, "指定されたGungHoIDにログインできませんでした。", "GungHoログイン エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            catch (ClientNotFoundException ex)
+            {
+                MessageBox.Show(this, ex.Message, "GungHoログイン エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            finally
+            {
+                _isBusy = false;
+            }
         }
 
         private void menuOpenAttrDir_Click(object sender, EventArgs e)
@@ -1341,7 +1370,10 @@ namespace EcoLoginWizard
             dialog.InvalidatedKeys = _invalidatedKeys.ToArray();
 
             if (DialogResult.OK != dialog.ShowDialog(this))
+            {
+                dialog.Dispose();
                 return;
+            }
 
             _invalidatedKeys.Clear();
             _invalidatedKeys.AddRange(dialog.InvalidatedKeys);

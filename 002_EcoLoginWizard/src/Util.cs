@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace EcoLoginWizard
 {
@@ -34,6 +36,31 @@ namespace EcoLoginWizard
             }
             list.Clear();
             list.AddRange(sorted);
+        }
+
+        /// <summary>パスワードを Windows のユーザーごとに暗号化（DPAPI）し、Base64 で表します。</summary>
+        public static string Protect(string text)
+        {
+            return System.Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(text), null, DataProtectionScope.CurrentUser));
+        }
+
+        /// <summary>
+        /// Protect で表したパスワードを戻します。暗号化されていない値（以前の idlist.txt）はそのまま返します。
+        /// </summary>
+        public static string Unprotect(string text)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(System.Convert.FromBase64String(text), null, DataProtectionScope.CurrentUser));
+            }
+            catch (FormatException)
+            {
+                return text;
+            }
+            catch (CryptographicException)
+            {
+                return text;
+            }
         }
     }
 }

@@ -79,20 +79,35 @@ namespace EcoLoginWizard.Tests
 				combo.SelectedIndex = 1;
 				FormHost.Close(form);
 
-				File.AppendAllText(FormHost.IdListFile, "# comment\nno-equals-sign\n\tlost\tLost\n");
+				// Passwords are stored encrypted; a plain one, as older files hold it, is still read.
+				Assert.DoesNotContain("pw=1", File.ReadAllText(FormHost.IdListFile));
+				Assert.DoesNotContain("pw2", File.ReadAllText(FormHost.IdListFile));
+				File.AppendAllText(FormHost.IdListFile, "# comment\nno-equals-sign\n\tlost\tLost\ncarol=plain-pw\n");
 				form = FormHost.Open();
 				combo = FormHost.Get<ComboBox>(form, "cmbGungHoID");
-				Assert.Equal(2, combo.Items.Count);
+				Assert.Equal(3, combo.Items.Count);
 				Assert.Equal(1, combo.SelectedIndex);
 				var alice = (GungHoAccount)combo.Items[0];
 				var bob = (GungHoAccount)combo.Items[1];
 				Assert.Equal("alice", alice.ID);
 				Assert.Equal("pw=1", alice.Password);
 				Assert.Equal("pw2", bob.Password);
+				Assert.Equal("plain-pw", ((GungHoAccount)combo.Items[2]).Password);
 				var atr1 = Assert.Single(alice.EcoAccounts);
 				Assert.Equal(new[] { "atr1", "Alice One", "1,234", "2026/01/31" },
 					new[] { atr1.ID, atr1.Name, atr1.ShopPoints, atr1.NearestShopPointExpiration });
 				Assert.Equal("atr2", Assert.Single(bob.EcoAccounts).ID);
+				FormHost.Close(form);
+			}
+		}
+
+		[Fact]
+		public void ReadMeMenuIgnoresAReadMeThatCannotBeOpened()
+		{
+			using (new FormHost()) {
+				var form = FormHost.Open();
+				// Mono cannot shell-open a document (Win32Exception), as Windows cannot open a missing ReadMe.txt.
+				FormHost.Get<SysMenuItem>(form, "_readmeMenu").OnClick();
 				FormHost.Close(form);
 			}
 		}

@@ -83,6 +83,33 @@ namespace EcoLoginWizard.Tests
 		}
 
 		[Fact]
+		public void AbortedRefreshFromTheListMenuLeavesTheFormFree()
+		{
+			using (new FormHost()) {
+				var form = FormHost.Open();
+				var account = new GungHoAccount("alice");
+				account.Password = "alice-pass";
+				var combo = FormHost.Get<System.Windows.Forms.ComboBox>(form, "cmbGungHoID");
+				combo.SelectedIndex = combo.Items.Add(account);
+				using (var timer = new System.Windows.Forms.Timer()) {
+					// 中止 while the refresh waits for the site.
+					timer.Interval = 1;
+					timer.Tick += (sender, e) => {
+						timer.Stop();
+						FormHost.Call(form, "btnExit_Click", null, EventArgs.Empty);
+					};
+					timer.Start();
+					FormHost.Call(form, "menuRefreshPoints_Click", null, EventArgs.Empty);
+				}
+
+				// No longer busy: 終了 closes the window.
+				FormHost.Call(form, "btnExit_Click", null, EventArgs.Empty);
+				Assert.False(form.Visible);
+				FormHost.Close(form);
+			}
+		}
+
+		[Fact]
 		public void LaunchHandsTheClientTheOneTimePassword()
 		{
 			using (var folder = new TestFolder()) {
