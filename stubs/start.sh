@@ -18,4 +18,4 @@ echo "ECO install folder (pick its eco.exe when the program asks): $install"
 echo "member-site stand-in: http://127.0.0.1:$port/ (accounts: stubs/membersite/accounts.txt, log: $install/membersite.log)"
 MONO_IOMAP=all LD_LIBRARY_PATH="$root/stubs/win32/out" \
 MONO_BROWSER_ENGINE=webkit MONO_PATH="$root/stubs/browser/out" ECO_MEMBER_SITE="http://127.0.0.1:$port" \
-	mono "$root/002_EcoLoginWizard/bin/Debug/net48/EcoLoginWizard.exe" "$@"
+	mono "$root/EcoLoginWizard/bin/Debug/net48/EcoLoginWizard.exe" "$@"
