@@ -9,9 +9,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using EcoLibrary;
-using DialogResult = System.Windows.Forms.DialogResult;
-using TextFormatFlags = System.Windows.Forms.TextFormatFlags;
-using Control = System.Windows.Forms.Control;
 
 namespace EcoLoginWizard
 {
@@ -78,8 +75,6 @@ namespace EcoLoginWizard
         private System.Windows.Forms.ToolStripSeparator menuSeparator0;
         private System.Windows.Forms.ToolStripMenuItem menuChargePoints;
         private System.Windows.Forms.ToolStripMenuItem menuRefreshPoints;
-
-        private delegate void Action();
 
         private static string IDListFile
         {
@@ -540,10 +535,8 @@ namespace EcoLoginWizard
             RestoreBackup(m_currentAttrId);
 
             // 事前コマンドライン操作
-            string cmdLine;
-            bool cancelOnFail;
-            cmdLine = txtCmdPreUpdate.Text;
-            cancelOnFail = chkCmdPreUpdate.Checked;
+            string cmdLine = txtCmdPreUpdate.Text;
+            bool cancelOnFail = chkCmdPreUpdate.Checked;
             if (!string.IsNullOrEmpty(cmdLine))
             {
                 bool isSucceeded = false;
@@ -581,10 +574,7 @@ namespace EcoLoginWizard
             EcoLibrary.LaunchData.Initialize();
 
             // 事後コマンドライン操作
-            string cmdLine;
-            cmdLine = txtCmdPostUpdate.Text;
-            bool cancelOnFail;
-            cancelOnFail = chkCmdPostUpdate.Checked;
+            string cmdLine = txtCmdPostUpdate.Text;
             if (!string.IsNullOrEmpty(cmdLine))
             {
                 try
@@ -593,7 +583,6 @@ namespace EcoLoginWizard
                     {
                         proc.EnableRaisingEvents = true;
                         proc.WaitForExit();
-                        int result = proc.ExitCode;
                     }
                 }
                 catch
@@ -644,7 +633,6 @@ namespace EcoLoginWizard
                     {
                         proc.EnableRaisingEvents = true;
                         proc.WaitForExit();
-                        var result = proc.ExitCode;
                     }
                 }
                 catch
@@ -693,9 +681,9 @@ namespace EcoLoginWizard
                 if (0 > index)
                 {
                     account = new GungHoAccount(cmbGungHoID.Text);
-                    var item = txtPass.Text;
+                    var password = txtPass.Text;
                     cmbGungHoID.SelectedIndex = cmbGungHoID.Items.Add(account);
-                    txtPass.Text = item;
+                    txtPass.Text = password;
                 }
                 else
                 {
@@ -723,7 +711,7 @@ namespace EcoLoginWizard
             chkUpdate.Enabled = false;
 
             //ボタン入れ替え
-            var lblLaunchEnabled = btnLaunch.Enabled;
+            var btnLaunchEnabled = btnLaunch.Enabled;
             btnLaunch.Enabled = false;
             var text = btnExit.Text;
             btnExit.Text = "中止(&A)";
@@ -738,14 +726,14 @@ namespace EcoLoginWizard
             catch (LoginAbortedException)
             {
                 //中断
-                btnLaunch.Enabled = lblLaunchEnabled;
+                btnLaunch.Enabled = btnLaunchEnabled;
             }
             catch (LoginFailureException)
             {
                 //ログイン失敗時にユーザーIDを削除
                 MessageBox.Show(this, "指定されたGungHoIDにログインできませんでした。", "GungHoログイン エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 cmbGungHoID.Items.Remove(account);
-                btnLaunch.Enabled = lblLaunchEnabled;
+                btnLaunch.Enabled = btnLaunchEnabled;
             }
             catch (ClientNotFoundException ex)
             {
