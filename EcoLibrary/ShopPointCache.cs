@@ -127,9 +127,9 @@ namespace EcoLibrary
 				// kept while finding the minimum.
 				Match match = Regex.Match(tag.InnerText, @"^(\d+)年(\d+)月末日$", RegexOptions.Compiled);
 				if (match != null && match.Success) {
-					int bpyear = int.Parse(match.Groups[1].Value);
-					int bpmonth = int.Parse(match.Groups[2].Value);
-					DateTime curExp = new DateTime(bpyear, bpmonth, 1);
+					int year = int.Parse(match.Groups[1].Value);
+					int month = int.Parse(match.Groups[2].Value);
+					DateTime curExp = new DateTime(year, month, 1);
 					if (curExp < expiration) {
 						expiration = curExp;
 					}
@@ -140,7 +140,7 @@ namespace EcoLibrary
 				DateTime exp = expiration.AddMonths(1);
 				// Turns the earliest month start into that month's last day, e.g. 2013-02-01
 				// becomes 2013-02-28.
-				expiration = new DateTime(exp.Year, expiration.AddMonths(1).Month, 1).AddDays(-1);
+				expiration = new DateTime(exp.Year, exp.Month, 1).AddDays(-1);
 				acc.NearestShopPointExpiration = expiration;
 			}
 		}
