@@ -449,8 +449,7 @@ namespace EcoLibrary
 				return installedEcoDir;
 			}
 
-			string selectedEcoDir = SelectEcoDir();
-			return selectedEcoDir;
+			return SelectEcoDir();
 		}
 		private static string SelectEcoDir()
 		{
@@ -471,8 +470,7 @@ namespace EcoLibrary
 				return null;
 			}
 
-			string path = Path.GetDirectoryName(dialog.FileName);
-			return path;
+			return Path.GetDirectoryName(dialog.FileName);
 		}
 		private static string GetInstalledEcoDir()
 		{

@@ -877,7 +877,6 @@ namespace EcoLoginWizard
                         TextRenderer.DrawText(e.Graphics, att.ID, fontId, rcId, e.ForeColor, TextFormatFlags.HorizontalCenter);
 
                         var shopPoints = att.ShopPoints + " P";
-                        var nearestShopPointExpiration = att.NearestShopPointExpiration;
                         if (String.IsNullOrEmpty(att.NearestShopPointExpiration))
                         {
                             var rcSp = new Rectangle(e.Bounds.Right - 64 + 4, e.Bounds.Top, 64 - 8, e.Bounds.Height);
@@ -889,7 +888,7 @@ namespace EcoLoginWizard
                             TextRenderer.DrawText(e.Graphics, shopPoints, fontId, rcSp, e.ForeColor, TextFormatFlags.Bottom | TextFormatFlags.HorizontalCenter);
 
                             var rcNsp = new Rectangle(e.Bounds.Right - 64 + 4, e.Bounds.Top + (e.Bounds.Height / 2), 64 - 8, e.Bounds.Height / 2);
-                            TextRenderer.DrawText(e.Graphics, nearestShopPointExpiration, fontId, rcNsp, e.ForeColor, TextFormatFlags.HorizontalCenter);
+                            TextRenderer.DrawText(e.Graphics, att.NearestShopPointExpiration, fontId, rcNsp, e.ForeColor, TextFormatFlags.HorizontalCenter);
                         }
 
                         var rcGroup = new Rectangle(e.Bounds.Left + 2, e.Bounds.Top + 2, e.Bounds.Width - 5, e.Bounds.Height - 5);
